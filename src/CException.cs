@@ -1,0 +1,14 @@
+namespace SELVARIA
+{
+
+    internal class CException : System.ApplicationException
+    {
+        //============================================================================
+        public CException() { }
+        //============================================================================
+        public CException(System.String _sMessage) :
+            base(_sMessage)
+        { }
+        //============================================================================
+    }
+}

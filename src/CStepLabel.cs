@@ -1,0 +1,176 @@
+using System.Windows.Forms;
+using System;
+
+namespace SELVARIA
+{
+    internal class CStepLabel : Label
+    {
+
+        private enum S : byte
+        {
+            DEFAULT,
+            PRINT,
+            LIVE,
+            DELETE
+        }
+
+        private string m_sTextBase;
+        private string m_sText;
+        private bool m_bMustDeleted;
+
+        private int m_iTimePrint;
+        private int m_iTimeDelete;
+        private int m_iTimeLife;
+
+        private S m_bState;
+        private bool m_bInit;
+
+        private Timer m_pTimer;
+        //============================================================================
+        new public string Text
+        {
+            get { return m_sText; }
+            set
+            { m_sText = value; if (!m_bInit) base.Text = m_sText; }
+        }
+        //============================================================================
+        public bool MustDeleted
+        {
+            get { return m_bMustDeleted; }
+            set { m_bMustDeleted = value; }
+        }
+        //============================================================================
+        public int TimePrint
+        {
+            get { return m_iTimePrint; }
+            set { m_iTimePrint = value; }
+        }
+        //============================================================================
+        public int TimeDelete
+        {
+            get { return m_iTimeDelete; }
+            set { m_iTimeDelete = value; }
+        }
+        //============================================================================
+        public int TimeLife
+        {
+            get { return m_iTimeLife; }
+            set { m_iTimeLife = value; }
+        }
+        //============================================================================
+        public CStepLabel()
+        {
+            m_sText = m_sTextBase = "";
+            m_bInit = false;
+            base.Text = "DevelopText";
+
+            m_bState = S.DEFAULT;
+            m_bMustDeleted = false;
+            m_iTimeLife = 2300;
+            m_iTimePrint = 70;
+            m_iTimeDelete = 30;
+
+            m_pTimer = new Timer();
+            m_pTimer.Interval = m_iTimePrint;
+            m_pTimer.Tick += new EventHandler(OnTimer);
+            m_pTimer.Enabled = false;
+        }
+        //============================================================================
+        public void Init()
+        {
+            base.Text = "";
+            m_bInit = true;
+        }
+        //============================================================================
+        private bool TestError()
+        {
+            if (!m_bInit)
+            {
+                string s = this.ToString();
+
+                CPublic.ErrorBox("AD.CStepLabel", "In the Form_Load event handler, initialize the \"" + this + "\" object with the init () function!\n\n" +
+                                                  "В обработчике события Form_Load инициализируйте объект \"" + s + "\" функцией Init()!");
+                return false;
+            }
+            return true;
+        }
+        //============================================================================
+        public void Print()
+        {
+            if (!TestError())
+                return;
+
+            m_sTextBase = m_sText;
+            m_bState = S.PRINT;
+            m_pTimer.Interval = m_iTimePrint;
+            m_pTimer.Start();
+        }
+        //============================================================================
+        public void Print(string _sText)
+        {
+            if (!TestError())
+                return;
+
+            m_sTextBase = m_sText;
+            m_sText = _sText;
+            m_bState = S.PRINT;
+            m_pTimer.Interval = m_iTimePrint;
+            m_pTimer.Start();
+        }
+        //============================================================================
+        public void Delete()
+        {
+            if (!TestError())
+                return;
+
+            m_bState = S.DELETE;
+            m_pTimer.Interval = m_iTimeDelete;
+            m_pTimer.Start();
+        }
+        //============================================================================
+        private void OnTimer(object sender, EventArgs e)
+        {
+            switch (m_bState)
+            {
+                case S.PRINT:
+                    base.Text += m_sText[base.Text.Length].ToString();
+
+                    if (base.Text.Length == m_sText.Length)
+                    {
+                        if (m_bMustDeleted)
+                        {
+                            m_bState = S.LIVE;
+                            m_pTimer.Interval = m_iTimeLife;
+                        }
+                        else
+                        {
+                            m_sText = m_sTextBase;
+                            m_bState = S.DEFAULT;
+                            m_pTimer.Enabled = false;
+                        }
+                    }
+                    break;
+
+                case S.LIVE:
+                    m_bState = S.DELETE;
+                    m_pTimer.Interval = m_iTimeDelete;
+                    break;
+
+                case S.DELETE:
+                    base.Text = base.Text.Substring(0, base.Text.Length - 1);
+
+                    if (base.Text.Length == 0)
+                    {
+                        m_pTimer.Stop();
+                        m_sText = m_sTextBase;
+                        m_bState = S.DEFAULT;
+                    }
+                    break;
+
+                default: break;
+            }
+        }
+        //============================================================================
+    }
+
+}
