@@ -1,0 +1,5 @@
+namespace SELVARIA
+{
+    public delegate void EventVoidHandler();
+    public delegate void EventVoidHandlerByte(byte _bValue);
+}
