@@ -108,7 +108,7 @@ namespace SELVARIA
         {
             try
             {
-                pFile = new FileStream(sFileName, FileMode.OpenOrCreate);
+                pFile = new FileStream(sFileName, FileMode.Create);
                 pWriter = new StreamWriter(pFile);
             }
             catch (Exception ex)
