@@ -12,6 +12,8 @@ namespace SELVARIA
         private const string ARCHIVE = "ZIP.zip";
         private const byte ATTEMPT = 4;
 
+        public static string Server = "https://updates.example/files/";
+
         private static WebClient m_pWebClient;
         private static CHash m_pHash;
         private static CFileName m_pFileName;
@@ -54,6 +56,7 @@ namespace SELVARIA
 
             m_pWebClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(OnDownloadProgressChanged);
             m_pWebClient.DownloadDataCompleted += new DownloadDataCompletedEventHandler(OnDownloadComplete);
+            EventStart?.Invoke();
             UpdateApplication();
         }
         //============================================================================
@@ -145,7 +148,7 @@ namespace SELVARIA
         }
         //============================================================================
         private static void UpdateApplication()
-            => DownLoad("https://updates.example/files/" + m_sAppName + "/" + ARCHIVE);
+            => DownLoad(Server + m_sAppName + "/" + ARCHIVE);
         //============================================================================
         private static void DownLoad(string _sUri)
         {
