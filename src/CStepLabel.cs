@@ -3,7 +3,7 @@ using System;
 
 namespace SELVARIA
 {
-    internal class CStepLabel : Label
+    public class CStepLabel : Label
     {
 
         private enum S : byte
