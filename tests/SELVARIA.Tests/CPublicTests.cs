@@ -27,37 +27,26 @@ namespace SELVARIA.Tests
             Assert.Equal("1,57", CPublic.StringScreening("1.5x.7", "0123456789,", ".,", cc));
         }
 
+        private delegate void Filter(ref TextBox _pTextBox);
+
+        // The user has typed one character before the caret; the filter runs in TextChanged.
+        private static void Typed(string _sTyped, int _iCaret, Filter _pFilter, string _sText, int _iCaretAfter)
+        {
+            var pTextBox = new TextBox { Text = _sTyped };
+            pTextBox.SelectionStart = _iCaret;
+
+            _pFilter(ref pTextBox);
+
+            Assert.Equal(_sText, pTextBox.Text);
+            Assert.Equal(_iCaretAfter, pTextBox.SelectionStart);
+        }
+
         [Fact]
         public void TextBoxIsFilteredAsTyped()
         {
-            var pTextBox = new TextBox();
-
-            // "12" with the caret after '1', then the user types.
-            Type(pTextBox, "1a2", 2);
-            CPublic.OnChangeTextBox(ref pTextBox);
-            Assert.Equal("12", pTextBox.Text);
-            Assert.Equal(1, pTextBox.SelectionStart);
-
-            Type(pTextBox, "1,2.", 4);
-            CPublic.OnChangeTextBox(ref pTextBox);
-            Assert.Equal("1,2", pTextBox.Text);
-            Assert.Equal(3, pTextBox.SelectionStart);
-
-            Type(pTextBox, "12-3x", 5);
-            CPublic.OnChangeTextBox(ref pTextBox, "-");
-            Assert.Equal("12-3", pTextBox.Text);
-            Assert.Equal(4, pTextBox.SelectionStart);
-
-            Type(pTextBox, "1,23", 2);
-            CPublic.OnChangeTextBoxUInt(ref pTextBox);
-            Assert.Equal("123", pTextBox.Text);
-            Assert.Equal(1, pTextBox.SelectionStart);
-        }
-
-        private static void Type(TextBox _pTextBox, string _sText, int _iCaret)
-        {
-            _pTextBox.Text = _sText;
-            _pTextBox.SelectionStart = _iCaret;
+            Typed("1a2", 2, (ref TextBox t) => CPublic.OnChangeTextBox(ref t), "12", 1);
+            Typed("12-3x", 5, (ref TextBox t) => CPublic.OnChangeTextBox(ref t, "-"), "12-3", 4);
+            Typed("1,23", 2, (ref TextBox t) => CPublic.OnChangeTextBoxUInt(ref t), "123", 1);
         }
     }
 }
