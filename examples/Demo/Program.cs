@@ -41,8 +41,6 @@ namespace Demo
         //============================================================================
         private void OnLoad(object sender, EventArgs e)
         {
-            m_pStatus.Init();
-
             var pScript = new CScript(m_sConfig);
             if (pScript.StartReadIfExist() && !pScript.IsEmpty())
                 m_pField.Text = pScript.ReadString("Value");
@@ -50,6 +48,7 @@ namespace Demo
             Status("Hello! Type a number.");
         }
         //============================================================================
+        // Init() clears the status line, so that Print types the new text from the start.
         private void Status(string _sText)
         {
             m_pStatus.Init();
