@@ -101,6 +101,7 @@ namespace SELVARIA
                 return;
 
             m_sTextBase = m_sText;
+            base.Text = "";
             m_bState = S.PRINT;
             m_pTimer.Interval = m_iTimePrint;
             m_pTimer.Start();
@@ -113,6 +114,7 @@ namespace SELVARIA
 
             m_sTextBase = m_sText;
             m_sText = _sText;
+            base.Text = "";
             m_bState = S.PRINT;
             m_pTimer.Interval = m_iTimePrint;
             m_pTimer.Start();
@@ -133,7 +135,8 @@ namespace SELVARIA
             switch (m_bState)
             {
                 case S.PRINT:
-                    base.Text += m_sText[base.Text.Length].ToString();
+                    if (base.Text.Length < m_sText.Length)
+                        base.Text += m_sText[base.Text.Length].ToString();
 
                     if (base.Text.Length == m_sText.Length)
                     {
@@ -157,7 +160,8 @@ namespace SELVARIA
                     break;
 
                 case S.DELETE:
-                    base.Text = base.Text.Substring(0, base.Text.Length - 1);
+                    if (base.Text.Length > 0)
+                        base.Text = base.Text.Substring(0, base.Text.Length - 1);
 
                     if (base.Text.Length == 0)
                     {

@@ -41,6 +41,8 @@ namespace Demo
         //============================================================================
         private void OnLoad(object sender, EventArgs e)
         {
+            m_pStatus.Init();
+
             var pScript = new CScript(m_sConfig);
             if (pScript.StartReadIfExist() && !pScript.IsEmpty())
                 m_pField.Text = pScript.ReadString("Value");
@@ -48,12 +50,8 @@ namespace Demo
             Status("Hello! Type a number.");
         }
         //============================================================================
-        // Init() clears the status line, so that Print types the new text from the start.
         private void Status(string _sText)
-        {
-            m_pStatus.Init();
-            m_pStatus.Print(_sText);
-        }
+            => m_pStatus.Print(_sText);
         //============================================================================
         private void OnFieldChanged(object sender, EventArgs e)
         {

@@ -27,9 +27,17 @@ namespace SELVARIA.Tests
             var pLabel = new CStepLabel();
             pLabel.Init();
 
+            pLabel.Delete();
+            Thread.Sleep(100);
+            Application.DoEvents();
+
             pLabel.Print("abc");
             Assert.True(Shows(pLabel, "a"));
             Assert.True(Shows(pLabel, "abc"));
+
+            pLabel.Print("de");
+            Assert.True(Shows(pLabel, "d"));
+            Assert.True(Shows(pLabel, "de"));
 
             pLabel.Delete();
             Assert.True(Shows(pLabel, ""));
