@@ -81,7 +81,7 @@ namespace SELVARIA
             _pTextBox.Text = ChekNumber(_pTextBox.Text);
 
             int iDifferenceLengthandStringIndex = iLenge - _pTextBox.Text.Length;
-            _pTextBox.SelectionStart = iStart - iDifferenceLengthandStringIndex;
+            _pTextBox.SelectionStart = Math.Max(0, iStart - iDifferenceLengthandStringIndex);
         }
         //============================================================================
         public static void OnChangeTextBoxUInt(
@@ -93,7 +93,7 @@ namespace SELVARIA
             pTextBox.Text = ChekNumberUInt(pTextBox.Text); ;
 
             int iDifferenceLengthandStringIndex = iLenge - pTextBox.Text.Length;
-            pTextBox.SelectionStart = iStart - iDifferenceLengthandStringIndex;
+            pTextBox.SelectionStart = Math.Max(0, iStart - iDifferenceLengthandStringIndex);
         }
         //============================================================================
         public static string StringScreening(
@@ -159,7 +159,7 @@ namespace SELVARIA
             _pTextBox.Text = StringScreening(_pTextBox.Text, "0123456789" + _sCharacters, _sReplaced, _cc);
 
             int iDifferenceLengthandStringIndex = iLengeTemp - _pTextBox.Text.Length;
-            _pTextBox.SelectionStart = iStartTemp - iDifferenceLengthandStringIndex;
+            _pTextBox.SelectionStart = Math.Max(0, iStartTemp - iDifferenceLengthandStringIndex);
         }
         //============================================================================
         public static void ErrorBox(string _sCaption, string _sText)

@@ -47,6 +47,8 @@ namespace SELVARIA.Tests
             Typed("1a2", 2, (ref TextBox t) => CPublic.OnChangeTextBox(ref t), "12", 1);
             Typed("12-3x", 5, (ref TextBox t) => CPublic.OnChangeTextBox(ref t, "-"), "12-3", 4);
             Typed("1,23", 2, (ref TextBox t) => CPublic.OnChangeTextBoxUInt(ref t), "123", 1);
+            // Text set by code leaves the caret at 0.
+            Typed("x12", 0, (ref TextBox t) => CPublic.OnChangeTextBox(ref t), "12", 0);
         }
     }
 }
