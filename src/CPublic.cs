@@ -169,18 +169,14 @@ namespace SELVARIA
         public static void MSGComp(string _sCaption, string _sText) => MessageBox.Show(_sText, _sCaption,
                 MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         //============================================================================
-        static string sTemp1 = "";
-        static string sTemp2 = "";
         public static void MSGCompAsync(string _sCaption, string _sText)
         {
-            sTemp1 = _sCaption;
-            sTemp2 = _sText;
-            Thread pThread = new Thread(MSGCompAsync_);
+            Thread pThread = new Thread(() => MSGCompAsync_(_sCaption, _sText));
             pThread.Start();
         }
         //============================================================================
-        private static void MSGCompAsync_()
-            => MessageBox.Show(sTemp2, sTemp1,
+        private static void MSGCompAsync_(string _sCaption, string _sText)
+            => MessageBox.Show(_sText, _sCaption,
                 MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         //============================================================================
     }
