@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -197,7 +198,7 @@ namespace SELVARIA
         {
             try
             {
-                return Convert.ToDouble(ReadString(sKeyName).Replace('.', ','));
+                return Convert.ToDouble(ReadString(sKeyName).Replace(".", ",").Replace(",", NumberFormatInfo.CurrentInfo.NumberDecimalSeparator));
             }
             catch (Exception ex)
             {

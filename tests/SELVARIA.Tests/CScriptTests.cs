@@ -50,6 +50,14 @@ namespace SELVARIA.Tests
             pScript.StartRead();
             Assert.Equal(800, pScript.ReadInt32("Width"));
             Assert.Throws<Exception>(() => pScript.ReadString("Name"));
+
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            pScript.StartWrite();
+            pScript.WrireData("Scale", 2.5);
+            pScript.Close();
+
+            pScript.StartRead();
+            Assert.Equal(2.5, pScript.ReadDouble("Scale"));
             File.Delete(sFile);
         }
 
