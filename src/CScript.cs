@@ -285,7 +285,11 @@ namespace SELVARIA
                     sb.Append('\"');
                 }
                 else if (bInLine) //Экранируем текст в ковычках
+                {
+                    if (sJson[i] == '\\' && i + 1 < sJson.Length)
+                        sb.Append(sJson[i++]);
                     sb.Append(sJson[i]);
+                }
 
                 else if (sJson[i] == '{' || sJson[i] == '[')
                 {

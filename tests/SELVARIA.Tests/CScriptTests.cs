@@ -73,8 +73,12 @@ namespace SELVARIA.Tests
 
         [Fact]
         public void JsonFormating()
-            => Assert.Equal("{\r\n\t\"a\" : \"x,y\",\r\n\t\"b\" : \r\n\t[\r\n\t\t1,\r\n\t\t2\r\n\t]\r\n}",
-                            CScript.JsonFormating("{\"a\":\"x,y\",\"b\":[1,2]}"));
+        {
+            Assert.Equal("{\r\n\t\"a\" : \"x,y\",\r\n\t\"b\" : \r\n\t[\r\n\t\t1,\r\n\t\t2\r\n\t]\r\n}",
+                         CScript.JsonFormating("{\"a\":\"x,y\",\"b\":[1,2]}"));
+            Assert.Equal("{\r\n\t\"a\" : \"x\\\"y,z\",\r\n\t\"b\" : 1\r\n}",
+                         CScript.JsonFormating("{\"a\":\"x\\\"y,z\",\"b\":1}"));
+        }
 
         [Fact]
         public void SetNull()
