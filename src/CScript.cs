@@ -337,10 +337,10 @@ namespace SELVARIA
             string sTemp = "";
             int iTemp = 1;
 
-            for (byte b = 0; b < _bCountNulls; b++)
+            for (byte b = 1; b < _bCountNulls; b++)
                 iTemp *= 10;
 
-            for (byte b = 0; b < _bCountNulls; b++)
+            for (byte b = 1; b < _bCountNulls; b++)
             {
                 if (_iNumber >= iTemp)
                     break;

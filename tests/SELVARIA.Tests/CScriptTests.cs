@@ -83,7 +83,7 @@ namespace SELVARIA.Tests
         [Fact]
         public void SetNull()
         {
-            Assert.Equal("0042", CScript.SetNull(42));
+            Assert.Equal("042", CScript.SetNull(42));
             Assert.Equal("12345", CScript.SetNull(12345));
             Assert.Equal("042", CScript.SetNull("42"));
             Assert.Equal("12345", CScript.SetNull("12345"));
