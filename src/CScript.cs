@@ -130,6 +130,8 @@ namespace SELVARIA
 
                 iIndex += sKeyName.Length;
                 spaceIndex = sBuffer.IndexOfAny(SPACE_STRING, iIndex);
+                if (spaceIndex == -1)
+                    spaceIndex = sBuffer.Length;
 
                 if (sKeyName == sBuffer.Substring(beginIndex, spaceIndex - beginIndex).Trim())
                     break;
@@ -157,6 +159,8 @@ namespace SELVARIA
 
                 iIndex += _sKeyName.Length;
                 spaceIndex = _sBuffer.IndexOfAny(SPACE_STRING, iIndex);
+                if (spaceIndex == -1)
+                    spaceIndex = _sBuffer.Length;
 
                 if (_sKeyName == _sBuffer.Substring(beginIndex, spaceIndex - beginIndex).Trim())
                     break;
