@@ -29,7 +29,7 @@ namespace SELVARIA
         {
             try
             {
-                pFile = new FileStream(sFileName, FileMode.Open);
+                pFile = new FileStream(sFileName, FileMode.Open, FileAccess.Read);
                 pReader = new StreamReader(pFile);
 
                 sBuffer = pReader.ReadToEnd();
