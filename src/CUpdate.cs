@@ -67,7 +67,7 @@ namespace SELVARIA
         {
             try
             {
-                if (m_pHash.GetMD5(e.Result) == m_sMD5)
+                if (e.Error == null && m_pHash.GetMD5(e.Result) == m_sMD5)
                 {
                     string sArchive = m_sPath + ARCHIVE;
 
@@ -133,6 +133,7 @@ namespace SELVARIA
             catch (Exception facts)
             {
                 CPublic.ErrorBox("Update: Error", "Update Error #0.01 for \"" + m_sAppName + "\"\n\"" + facts.Message + "\"");
+                EventComplete?.Invoke(1);
             }
         }
         //============================================================================

@@ -84,7 +84,7 @@ namespace Demo
             Status("Update finished: " + _bResult);
 
             if (_bResult != 0)
-                CPublic.ErrorBox("Demo", "The update failed: " + (_bResult == 1 ? "bad MD5" : "cancelled"));
+                CPublic.ErrorBox("Demo", _bResult == 1 ? "The update failed." : "The update was cancelled.");
         }
         //============================================================================
         [STAThread]

@@ -17,6 +17,7 @@ namespace SELVARIA.Tests
         private byte[] m_pArchive;
         private int m_iRequests;
         private bool m_bStarted;
+        private bool m_bMissing;
 
         public CUpdateTests()
         {
@@ -51,7 +52,9 @@ namespace SELVARIA.Tests
                 {
                     HttpListenerContext pContext = m_pListener.GetContext();
                     Interlocked.Increment(ref m_iRequests);
-                    pContext.Response.ContentLength64 = m_pArchive.Length;
+                    pContext.Response.StatusCode = m_bMissing ? 404 : 200;
+                    if (!m_bMissing)
+                        pContext.Response.ContentLength64 = m_pArchive.Length;
                     pContext.Response.OutputStream.Write(m_pArchive, 0, m_pArchive.Length);
                     pContext.Response.Close();
                 }
@@ -71,14 +74,16 @@ namespace SELVARIA.Tests
             return bResult;
         }
 
+        private string MD5()
+        {
+            using (var pMD5 = System.Security.Cryptography.MD5.Create())
+                return BitConverter.ToString(pMD5.ComputeHash(m_pArchive)).Replace("-", "").ToLowerInvariant();
+        }
+
         [Fact]
         public void DownloadsChecksAndUnpacks()
         {
-            string sMD5;
-            using (var pMD5 = System.Security.Cryptography.MD5.Create())
-                sMD5 = BitConverter.ToString(pMD5.ComputeHash(m_pArchive)).Replace("-", "").ToLowerInvariant();
-
-            Assert.Equal(0, Update(sMD5));
+            Assert.Equal(0, Update(MD5()));
             Assert.True(m_bStarted);
             Assert.Equal("new a", File.ReadAllText(Path.Combine(m_sFolder, "a.txt")));
             Assert.Equal("new b", File.ReadAllText(Path.Combine(m_sFolder, "b.txt")));
@@ -87,12 +92,17 @@ namespace SELVARIA.Tests
         }
 
         [Fact]
-        public void WrongMD5RetriesThenFails()
+        public void WrongMD5OrMissingArchiveRetriesThenFails()
         {
             Assert.Equal(1, Update("0123456789abcdef0123456789abcdef"));
             Assert.True(m_iRequests > 1);
             Assert.Equal("old", File.ReadAllText(Path.Combine(m_sFolder, "a.txt")));
             Assert.False(File.Exists(Path.Combine(m_sFolder, "b.txt")));
+
+            m_iRequests = 0;
+            m_bMissing = true;
+            Assert.Equal(1, Update(MD5()));
+            Assert.True(m_iRequests > 1);
         }
 
         public void Dispose()
