@@ -101,6 +101,8 @@ namespace SELVARIA
                             CPublic.ErrorBox("Update: Error", "An error occurred while installing updates for \"" + m_sAppName + "\": " +
                                               facts.Message + "\"" + "\n\nПри установки обновлений \"" + m_sAppName + "\" возникла ошибка: \"" +
                                               facts.Message + "\"");
+                            EventComplete?.Invoke(1);
+                            return;
                         }
                     }
 

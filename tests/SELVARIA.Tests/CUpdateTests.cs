@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Windows.Forms;
 using Ionic.Zip;
 using SELVARIA;
 using Xunit;
@@ -103,6 +104,25 @@ namespace SELVARIA.Tests
             m_bMissing = true;
             Assert.Equal(1, Update(MD5()));
             Assert.True(m_iRequests > 1);
+        }
+
+        [Fact]
+        public void FailedUnpackIsNoSuccess()
+        {
+            Directory.CreateDirectory(Path.Combine(m_sFolder, "b.txt"));
+            new Thread(CloseErrorBox) { IsBackground = true }.Start();
+
+            Assert.Equal(1, Update(MD5()));
+        }
+
+        // The updater shows its error box before it reports; close it as the user would.
+        private static void CloseErrorBox()
+        {
+            while (Application.OpenForms.Count == 0)
+                Thread.Sleep(50);
+
+            Form pBox = Application.OpenForms[0];
+            pBox.Invoke(new Action(pBox.Close));
         }
 
         public void Dispose()
