@@ -53,10 +53,13 @@ namespace SELVARIA.Tests
                 {
                     HttpListenerContext pContext = m_pListener.GetContext();
                     Interlocked.Increment(ref m_iRequests);
-                    pContext.Response.StatusCode = m_bMissing ? 404 : 200;
-                    if (!m_bMissing)
+                    if (m_bMissing)
+                        pContext.Response.StatusCode = 404;
+                    else
+                    {
                         pContext.Response.ContentLength64 = m_pArchive.Length;
-                    pContext.Response.OutputStream.Write(m_pArchive, 0, m_pArchive.Length);
+                        pContext.Response.OutputStream.Write(m_pArchive, 0, m_pArchive.Length);
+                    }
                     pContext.Response.Close();
                 }
             }
