@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 
@@ -14,7 +13,7 @@ namespace SELVARIA
               string sText)
         {
 
-            bool bDynamic = false;
+            bool bComma = false;
             string sValue = "";
 
             for (int i = 0; i < sText.Length; i++)
@@ -24,10 +23,10 @@ namespace SELVARIA
                     sValue += sText[i];
 
 
-                else if (!bDynamic && (sText[i] == '.' || sText[i] == ','))
+                else if (!bComma && (sText[i] == '.' || sText[i] == ','))
                 {
                     sValue += ",";
-                    bDynamic = true;
+                    bComma = true;
                 }
             }
             return sValue;
@@ -90,7 +89,7 @@ namespace SELVARIA
             int iLenge = pTextBox.Text.Length;
             int iStart = pTextBox.SelectionStart;
 
-            pTextBox.Text = ChekNumberUInt(pTextBox.Text); ;
+            pTextBox.Text = ChekNumberUInt(pTextBox.Text);
 
             int iDifferenceLengthandStringIndex = iLenge - pTextBox.Text.Length;
             pTextBox.SelectionStart = Math.Max(0, iStart - iDifferenceLengthandStringIndex);
@@ -103,27 +102,27 @@ namespace SELVARIA
             CharCount[] _cc = null)
         {
 
-            string s1 = "";
-            char c2 = (char)0;
+            string sResult = "";
+            char cChar = (char)0;
 
             for (int i = 0; i < _sText.Length; i++)
             {
-                c2 = _sText[i];
+                cChar = _sText[i];
 
                 for (int i2 = 0; i2 < _sReplaced.Length; i2 += 2)
                     if (_sReplaced[i2] == _sText[i])
                     {
-                        c2 = _sReplaced[i2 + 1];
+                        cChar = _sReplaced[i2 + 1];
                         break;
                     }
 
                 if (_cc != null)
-                    for (int i2 = 0; i2 < _cc.Count(); i2++)
-                        if (c2 == _cc[i2].c)
+                    for (int i2 = 0; i2 < _cc.Length; i2++)
+                        if (cChar == _cc[i2].c)
                         {
                             if (_cc[i2].i == 0)
                             {
-                                c2 = (char)0;
+                                cChar = (char)0;
                                 break;
                             }
                             else
@@ -133,17 +132,17 @@ namespace SELVARIA
 
                 for (int i2 = 0; i2 < _sCharacters.Length; i2++)
                 {
-                    if (c2 == 0)
+                    if (cChar == 0)
                         break;
 
-                    if (_sCharacters[i2] == c2)
+                    if (_sCharacters[i2] == cChar)
                     {
-                        s1 += c2.ToString();
+                        sResult += cChar.ToString();
                         break;
                     }
                 }
             }
-            return s1;
+            return sResult;
         }
         //============================================================================
         public static void OnChangeTextBox(
