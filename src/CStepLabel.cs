@@ -6,7 +6,7 @@ namespace SELVARIA
     public class CStepLabel : Label
     {
 
-        private enum S : byte
+        private enum State : byte
         {
             DEFAULT,
             PRINT,
@@ -22,7 +22,7 @@ namespace SELVARIA
         private int m_iTimeDelete;
         private int m_iTimeLife;
 
-        private S m_bState;
+        private State m_bState;
         private bool m_bInit;
 
         private Timer m_pTimer;
@@ -64,7 +64,7 @@ namespace SELVARIA
             m_bInit = false;
             base.Text = "DevelopText";
 
-            m_bState = S.DEFAULT;
+            m_bState = State.DEFAULT;
             m_bMustDeleted = false;
             m_iTimeLife = 2300;
             m_iTimePrint = 70;
@@ -86,10 +86,8 @@ namespace SELVARIA
         {
             if (!m_bInit)
             {
-                string s = this.ToString();
-
                 CPublic.ErrorBox("AD.CStepLabel", "In the Form_Load event handler, initialize the \"" + this + "\" object with the init () function!\n\n" +
-                                                  "В обработчике события Form_Load инициализируйте объект \"" + s + "\" функцией Init()!");
+                                                  "В обработчике события Form_Load инициализируйте объект \"" + this + "\" функцией Init()!");
                 return false;
             }
             return true;
@@ -102,7 +100,7 @@ namespace SELVARIA
 
             m_sTextBase = m_sText;
             base.Text = "";
-            m_bState = S.PRINT;
+            m_bState = State.PRINT;
             m_pTimer.Interval = m_iTimePrint;
             m_pTimer.Start();
         }
@@ -115,7 +113,7 @@ namespace SELVARIA
             m_sTextBase = m_sText;
             m_sText = _sText;
             base.Text = "";
-            m_bState = S.PRINT;
+            m_bState = State.PRINT;
             m_pTimer.Interval = m_iTimePrint;
             m_pTimer.Start();
         }
@@ -125,7 +123,7 @@ namespace SELVARIA
             if (!TestError())
                 return;
 
-            m_bState = S.DELETE;
+            m_bState = State.DELETE;
             m_pTimer.Interval = m_iTimeDelete;
             m_pTimer.Start();
         }
@@ -134,7 +132,7 @@ namespace SELVARIA
         {
             switch (m_bState)
             {
-                case S.PRINT:
+                case State.PRINT:
                     if (base.Text.Length < m_sText.Length)
                         base.Text += m_sText[base.Text.Length].ToString();
 
@@ -142,24 +140,24 @@ namespace SELVARIA
                     {
                         if (m_bMustDeleted)
                         {
-                            m_bState = S.LIVE;
+                            m_bState = State.LIVE;
                             m_pTimer.Interval = m_iTimeLife;
                         }
                         else
                         {
                             m_sText = m_sTextBase;
-                            m_bState = S.DEFAULT;
+                            m_bState = State.DEFAULT;
                             m_pTimer.Enabled = false;
                         }
                     }
                     break;
 
-                case S.LIVE:
-                    m_bState = S.DELETE;
+                case State.LIVE:
+                    m_bState = State.DELETE;
                     m_pTimer.Interval = m_iTimeDelete;
                     break;
 
-                case S.DELETE:
+                case State.DELETE:
                     if (base.Text.Length > 0)
                         base.Text = base.Text.Substring(0, base.Text.Length - 1);
 
@@ -167,7 +165,7 @@ namespace SELVARIA
                     {
                         m_pTimer.Stop();
                         m_sText = m_sTextBase;
-                        m_bState = S.DEFAULT;
+                        m_bState = State.DEFAULT;
                     }
                     break;
 
