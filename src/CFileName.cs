@@ -15,9 +15,6 @@ namespace SELVARIA
         public string GetPath()
             => Path.GetDirectoryName(m_sFullName) + Path.DirectorySeparatorChar;
         //============================================================================
-        public string GetFileName()
-            => Path.GetFileName(m_sFullName);
-        //============================================================================
         public string GetFileNameWE()
             => Path.GetFileNameWithoutExtension(m_sFullName);
         //============================================================================

@@ -96,22 +96,22 @@ namespace SELVARIA
                     using (ZipFile zipFile = new ZipFile(sArchive))
                     {
                         try { zipFile.ExtractAll(m_sPath, ExtractExistingFileAction.OverwriteSilently); }
-                        catch (Exception facts) //Связано, что приложение у клиента возможно занято!
+                        catch (Exception ex) //Связано, что приложение у клиента возможно занято!
                         {
                             CPublic.ErrorBox("Update: Error", "An error occurred while installing updates for \"" + m_sAppName + "\": " +
-                                              facts.Message + "\"" + "\n\nПри установки обновлений \"" + m_sAppName + "\" возникла ошибка: \"" +
-                                              facts.Message + "\"");
+                                              ex.Message + "\"" + "\n\nПри установки обновлений \"" + m_sAppName + "\" возникла ошибка: \"" +
+                                              ex.Message + "\"");
                             EventComplete?.Invoke(1);
                             return;
                         }
                     }
 
                     try { File.Delete(sArchive); }
-                    catch (Exception facts)
+                    catch (Exception ex)
                     {
                         CPublic.ErrorBox("Update: Error", "An error occurred while deleting update files for \"" + m_sAppName + "\": \"" +
-                                          facts.Message + "\"" + "\n\nПри удалении файлов обновлений \"" + m_sAppName + "\" возникла ошибка: " +
-                                          facts.Message + "\"");
+                                          ex.Message + "\"" + "\n\nПри удалении файлов обновлений \"" + m_sAppName + "\" возникла ошибка: " +
+                                          ex.Message + "\"");
                     }
 
                     if (m_bExecuteAfterUpdate)
@@ -132,17 +132,15 @@ namespace SELVARIA
                     m_bAttempt++;
                 }
             }
-            catch (Exception facts)
+            catch (Exception ex)
             {
-                CPublic.ErrorBox("Update: Error", "Update Error #0.01 for \"" + m_sAppName + "\"\n\"" + facts.Message + "\"");
+                CPublic.ErrorBox("Update: Error", "Update Error #0.01 for \"" + m_sAppName + "\"\n\"" + ex.Message + "\"");
                 EventComplete?.Invoke(1);
             }
         }
         //============================================================================
         private static bool CheckProcess()
         {
-            string _sFileName = m_pFileName.GetFileName();
-
             foreach (Process process in Process.GetProcesses())
                 if (process.ProcessName == m_pFileName.GetFileNameWE())
                     return true;
