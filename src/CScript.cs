@@ -276,7 +276,7 @@ namespace SELVARIA
         //============================================================================
         public static string JsonFormating(string sJson)
         {
-            string sTemp = "";
+            string sIndent = "";
             StringBuilder sb = new StringBuilder();
 
             bool bInLine = false;
@@ -300,21 +300,21 @@ namespace SELVARIA
                     if (i != 0 && sJson[i - 1] != '{' && sJson[i - 1] != '[')
                     {
                         sb.Append("\r\n");
-                        sb.Append(sTemp);
+                        sb.Append(sIndent);
                     }
 
                     sb.Append(sJson[i]);
                     sb.Append("\r\n");
-                    sb.Append(sTemp);
+                    sb.Append(sIndent);
                     sb.Append('\t');
-                    sTemp += "\t";
+                    sIndent += "\t";
                 }
                 else if (sJson[i] == '}' || sJson[i] == ']')
                 {
-                    sTemp = sTemp.Substring(0, sTemp.Length - 1);
+                    sIndent = sIndent.Substring(0, sIndent.Length - 1);
 
                     sb.Append("\r\n");
-                    sb.Append(sTemp);
+                    sb.Append(sIndent);
                     sb.Append(sJson[i]);
                 }
                 else if (sJson[i] == ':')
@@ -327,7 +327,7 @@ namespace SELVARIA
                     if (i + 1 != sJson.Length && sJson[i + 1] != '{' && sJson[i + 1] != '[')
                     {
                         sb.Append("\r\n");
-                        sb.Append(sTemp);
+                        sb.Append(sIndent);
                     }
                 }
                 else
@@ -338,32 +338,32 @@ namespace SELVARIA
         //============================================================================
         public static string SetNull(int _iNumber, byte _bCountNulls = 3)
         {
-            string sTemp = "";
-            int iTemp = 1;
+            string sNulls = "";
+            int iPower = 1;
 
             for (byte b = 1; b < _bCountNulls; b++)
-                iTemp *= 10;
+                iPower *= 10;
 
             for (byte b = 1; b < _bCountNulls; b++)
             {
-                if (_iNumber >= iTemp)
+                if (_iNumber >= iPower)
                     break;
 
-                iTemp /= 10;
-                sTemp += "0";
+                iPower /= 10;
+                sNulls += "0";
             }
 
-            return sTemp + _iNumber.ToString();
+            return sNulls + _iNumber.ToString();
         }
         //============================================================================
         public static string SetNull(string _sString, byte _bCountNulls = 3)
         {
-            string sTemp = "";
+            string sNulls = "";
 
             for (byte b = 0; b < (_bCountNulls - _sString.Length); b++)
-                sTemp += "0";
+                sNulls += "0";
 
-            return sTemp + _sString;
+            return sNulls + _sString;
         }
 
         private static char[] ENDS_STRING = new char[2] { '\n', '\r' };
